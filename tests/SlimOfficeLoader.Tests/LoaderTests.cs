@@ -101,8 +101,9 @@ namespace SlimOfficeLoader.Tests
             string newRemote = NewFolder(), newLocal = NewFolder();
             Store(MakeRemote(), NewFolder());
 
-            using (MainForm form = Shown())
+            using (MainForm form = new MainForm())
             {
+                form.Show();
                 Answering(() => Click(form, "remoteBrowseButton"), Pick(newRemote));
                 Answering(() => Click(form, "localBrowseButton"), Pick(newLocal));
 
@@ -119,8 +120,9 @@ namespace SlimOfficeLoader.Tests
             string newRemote = NewFolder(), newLocal = NewFolder();
             Store(MakeRemote(), NewFolder());
 
-            using (MainForm form = Shown())
+            using (MainForm form = new MainForm())
             {
+                form.Show();
                 form.Controls["remotePathTextBox"].Text = newRemote;
                 form.Controls["localPathTextBox"].Text = newLocal;
                 Click(form, "BTNSavePath");
@@ -138,8 +140,9 @@ namespace SlimOfficeLoader.Tests
             Store(MakeRemote(), local);
             File.Delete(Path.Combine(local, "office.cfg"));
 
-            using (MainForm form = Shown())
+            using (MainForm form = new MainForm())
             {
+                form.Show();
                 Store(newRemote, local);
                 File.WriteAllText(Path.Combine(newRemote, "new.cfg"), "new");
 
@@ -254,13 +257,6 @@ namespace SlimOfficeLoader.Tests
             return File.Exists(file);
         }
 
-        static MainForm Shown()
-        {
-            MainForm form = new MainForm();
-            form.Show();
-            return form;
-        }
-
         static void Click(Form form, string button)
         {
             ((Button)form.Controls[button]).PerformClick();
@@ -293,13 +289,11 @@ namespace SlimOfficeLoader.Tests
             return said;
         }
 
-        static void Ok(Form dialog) => Press(dialog, "OK");
+        static readonly Action<Form> Ok = Press("OK"), Cancel = Press("Cancel");
 
-        static void Cancel(Form dialog) => Press(dialog, "Cancel");
-
-        static void Press(Form dialog, string button)
+        static Action<Form> Press(string button)
         {
-            dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
+            return dialog => dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
         }
 
         /// <summary>Picks a folder in the folder dialog: My Computer, the drive, then each folder on the path.</summary>
@@ -311,7 +305,7 @@ namespace SlimOfficeLoader.Tests
                 TreeNode computer = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "My Computer");
                 computer.Expand();
                 tree.SelectedNode = computer.Nodes.Cast<TreeNode>().Select(drive => Walk(drive, path.Split('/'))).First(n => n != null);
-                Press(dialog, "OK");
+                Ok(dialog);
             };
         }
 
