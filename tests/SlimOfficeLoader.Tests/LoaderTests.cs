@@ -138,7 +138,6 @@ namespace SlimOfficeLoader.Tests
         {
             string local = NewFolder(), newRemote = MakeRemote();
             Store(MakeRemote(), local);
-            File.Delete(Path.Combine(local, "office.cfg"));
 
             using (MainForm form = new MainForm())
             {
