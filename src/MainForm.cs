@@ -140,7 +140,14 @@ namespace SlimOfficeLoader
             }
 
             // Kopírování souborů z podsložek a všech souborů v zdrojové složce, pokud jsou novější
-            CopyFilesAndSubfoldersIfNewer();
+            try
+            {
+                CopyFilesAndSubfoldersIfNewer();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Chyba při kopírování souborů: " + ex.Message);
+            }
         }
 
         /// <summary>
@@ -203,8 +210,8 @@ namespace SlimOfficeLoader
         }
 
         /// <summary>
-        /// Recursive copy of one tree; an exception from any file stops the rest of the copy and is
-        /// not caught by this class.
+        /// Recursive copy of one tree; an exception from any file stops the rest of the copy and
+        /// CheckFolders shows it in a message.
         /// </summary>
         private void CopyAllFilesIfNewer(string sourcePath, string destinationPath)
         {

@@ -177,6 +177,16 @@ namespace SlimOfficeLoader.Tests
 
             Assert.Equal(new[] { "Vzdálená složka neexistuje." }, said);
             Assert.Empty(Directory.GetFileSystemEntries(emptyLocal));
+
+            string locked = Path.Combine(local, "Tools", "sub", "t.txt");
+            File.SetLastWriteTime(locked, DateTime.Now.AddDays(-1));
+            Store(remote, local);
+            using (new FileStream(locked, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                said = Answering(() => new MainForm().Dispose(), Ok);
+            }
+
+            Assert.StartsWith("Chyba při kopírování souborů: ", Assert.Single(said));
         }
 
         string NewFolder()
